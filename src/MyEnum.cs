@@ -1,0 +1,4 @@
+public class MyEnum
+{
+    public static Email.DBHelper DBDB = new Email.DBHelper();
+}
