@@ -1,6 +1,5 @@
 using LumiSoft.Net.MIME;
 using LumiSoft.Net.POP3.Client;
-using LumiSoft.Net.SMTP.Client;
 using MySql.Data.MySqlClient;
 using System;
 using System.Collections.Generic;

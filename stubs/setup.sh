@@ -1,0 +1,26 @@
+#!/usr/bin/env bash
+# Sets up this machine (Debian, as root) for the back end, as its installer would on Windows:
+# Mono, MariaDB with the project's database and tables, Xvfb, and the registry value AppPath.
+# Safe to run again.
+set -euo pipefail
+cd "$(dirname "$0")/.."
+
+if ! command -v mono >/dev/null || ! command -v mariadb >/dev/null || ! command -v xvfb-run >/dev/null; then
+    apt-get update -q
+    DEBIAN_FRONTEND=noninteractive apt-get install -y -q mono-complete mariadb-server xvfb
+fi
+
+if ! mariadb-admin ping >/dev/null 2>&1; then
+    service mariadb start
+fi
+mariadb <<'SQL'
+CREATE DATABASE IF NOT EXISTS email DEFAULT CHARSET utf8mb4;
+CREATE USER IF NOT EXISTS 'email'@'localhost' IDENTIFIED BY 'email';
+GRANT ALL ON email.* TO 'email'@'localhost';
+SQL
+mariadb email < src/email.sql
+
+# The installer's registry value: the folder that holds RENROVEL-ChatWeb.
+app_path=/var/lib/bradefen/
+mkdir -p "$app_path"
+csharp -e 'Microsoft.Win32.Registry.SetValue(Environment.Is64BitOperatingSystem ? @"HKEY_LOCAL_MACHINE\SOFTWARE\Wow6432Node\BradeFen" : @"HKEY_LOCAL_MACHINE\SOFTWARE\BradeFen", "AppPath", "'"$app_path"'");'

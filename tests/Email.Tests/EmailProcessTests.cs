@@ -1,0 +1,92 @@
+using System.Linq;
+using System.Windows.Forms;
+using Email;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Email.Tests
+{
+    public class EmailProcessTests
+    {
+        internal static void AddAccount(string logName, string userName, string emailAddress)
+        {
+            // "secret", encrypted as EmailProcess.EncryptText does.
+            MailSet.ExecuteSql("insert into tbl_emailsetting(EnterID,EmailAdress,UserName,PassWord,PopServer,LogName) values ('1','" + emailAddress + "','" + userName + "','/bUnv520FH0=','localhost','" + logName + "')");
+        }
+
+        internal static EmailProcess ShowWindow()
+        {
+            EmailProcess form = new EmailProcess();
+            form.Show();
+            Application.DoEvents();
+            return form;
+        }
+
+        [Fact]
+        public void StartLoadsOneListEntryPerAccount()
+        {
+            MailSet.ExecuteSql("delete from tbl_emailsetting");
+            AddAccount("alice", "alice", "alice@localhost");
+            AddAccount("bob", "bob", "bob@localhost");
+            using (EmailProcess form = ShowWindow())
+            {
+                Assert.Equal(2, form.list.Count);
+                Assert.Equal(900000, form.timer1.Interval);
+            }
+        }
+
+        [Fact]
+        public void TimeSettingSetsTheIntervalAndRefusesAnEmptyEntry()
+        {
+            using (EmailProcess form = new EmailProcess())
+            using (timeset dialog = new timeset { ep = form })
+            {
+                dialog.Show();
+                TextBox box = dialog.Controls.OfType<TextBox>().Single();
+                Button ok = dialog.Controls.OfType<Button>().Single();
+                Assert.Equal("900", box.Text);
+
+                // The refusal's message box is closed as soon as it shows.
+                Timer closer = new Timer { Interval = 200 };
+                closer.Tick += (sender, e) =>
+                {
+                    foreach (Form open in Application.OpenForms.OfType<Form>().Where(f => f.Text == "Tip").ToList())
+                    {
+                        open.Close();
+                    }
+                };
+                closer.Start();
+                int interval = form.timer1.Interval;
+                box.Text = "";
+                ok.PerformClick();
+                closer.Stop();
+                Assert.Equal(900, form.timesecond);
+                Assert.Equal(interval, form.timer1.Interval);
+
+                box.Text = "60";
+                ok.PerformClick();
+                Assert.Equal(60, form.timesecond);
+                Assert.Equal(60000, form.timer1.Interval);
+            }
+        }
+
+        [Fact]
+        public void ClosingByTheUserHidesTheWindowInTheTray()
+        {
+            using (EmailProcess form = ShowWindow())
+            {
+                form.Close();
+                Application.DoEvents();
+                Assert.False(form.IsDisposed);
+                Assert.False(form.Visible);
+            }
+        }
+
+        [Fact]
+        public void ReadRegReturnsTheInstalledAppPath()
+        {
+            Assert.Equal("/var/lib/bradefen/", ReadRegistryKey.ReadReg());
+        }
+    }
+}
