@@ -1,13 +1,13 @@
 #!/usr/bin/env bash
 # Sets up this machine (Debian, as root) for the back end, as its installer would on Windows:
-# Mono, MariaDB with the project's database and tables, Xvfb, and the registry value AppPath.
+# Mono, MariaDB with the project's database and tables, Xvfb, the registry value AppPath, and a POP3 server.
 # Safe to run again.
 set -euo pipefail
 cd "$(dirname "$0")/.."
 
-if ! command -v mono >/dev/null || ! command -v mariadb >/dev/null || ! command -v xvfb-run >/dev/null; then
+if ! command -v mono >/dev/null || ! command -v mariadb >/dev/null || ! command -v xvfb-run >/dev/null || ! command -v dovecot >/dev/null; then
     apt-get update -q
-    DEBIAN_FRONTEND=noninteractive apt-get install -y -q mono-complete mariadb-server xvfb
+    DEBIAN_FRONTEND=noninteractive apt-get install -y -q mono-complete mariadb-server xvfb dovecot-pop3d
 fi
 
 if ! mariadb-admin ping >/dev/null 2>&1; then
@@ -24,3 +24,10 @@ mariadb email < src/email.sql
 app_path=/var/lib/bradefen/
 mkdir -p "$app_path"
 csharp -e 'Microsoft.Win32.Registry.SetValue(Environment.Is64BitOperatingSystem ? @"HKEY_LOCAL_MACHINE\SOFTWARE\Wow6432Node\BradeFen" : @"HKEY_LOCAL_MACHINE\SOFTWARE\BradeFen", "AppPath", "'"$app_path"'");'
+
+# The POP3 server and its one Maildir (stubs/dovecot.conf).
+mkdir -p /var/lib/bradefen-mail/new /var/lib/bradefen-mail/cur /var/lib/bradefen-mail/tmp
+chown -R nobody:nogroup /var/lib/bradefen-mail
+if ! pgrep -x dovecot >/dev/null; then
+    dovecot -c "$PWD/stubs/dovecot.conf"
+fi

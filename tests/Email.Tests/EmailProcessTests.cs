@@ -1,6 +1,8 @@
+using System.Data;
 using System.Linq;
 using System.Windows.Forms;
 using Email;
+using MySql.Data.MySqlClient;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -9,10 +11,19 @@ namespace Email.Tests
 {
     public class EmailProcessTests
     {
-        internal static void AddAccount(string logName, string userName, string emailAddress)
+        // "secret", encrypted as EmailProcess.EncryptText does.
+        internal const string Secret = "/bUnv520FH0=";
+
+        internal static void AddAccount(string logName, string userName, string emailAddress, string password = Secret, string retentionTime = "")
         {
-            // "secret", encrypted as EmailProcess.EncryptText does.
-            MailSet.ExecuteSql("insert into tbl_emailsetting(EnterID,EmailAdress,UserName,PassWord,PopServer,LogName) values ('1','" + emailAddress + "','" + userName + "','/bUnv520FH0=','localhost','" + logName + "')");
+            MyEnum.DBDB.ExecuteNonQuery(CommandType.Text, "insert into tbl_emailsetting(EnterID,EmailAdress,UserName,PassWord,PopServer,LogName,retentiontime) values ('1',@EmailAdress,@UserName,@PassWord,'localhost',@LogName,@RetentionTime)", new MySqlParameter[]
+            {
+                new MySqlParameter("@EmailAdress", emailAddress),
+                new MySqlParameter("@UserName", userName),
+                new MySqlParameter("@PassWord", password),
+                new MySqlParameter("@LogName", logName),
+                new MySqlParameter("@RetentionTime", retentionTime)
+            });
         }
 
         internal static EmailProcess ShowWindow()

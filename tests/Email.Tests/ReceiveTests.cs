@@ -1,0 +1,152 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Linq;
+using Email;
+using Xunit;
+
+namespace Email.Tests
+{
+    public class ReceiveTests
+    {
+        // The one Maildir that stubs/dovecot.conf serves to every user.
+        internal const string Maildir = "/var/lib/bradefen-mail/";
+
+        internal const string Report = @"From: Sender Name <sender@example.com>
+To: alice@localhost
+Cc: carol@localhost, dave@localhost
+Subject: Quarterly report
+Date: Sun, 13 Dec 2026 10:00:00 +0000
+MIME-Version: 1.0
+Content-Type: multipart/mixed; boundary=""mixed""
+
+--mixed
+Content-Type: multipart/related; boundary=""related""
+
+--related
+Content-Type: text/html; charset=utf-8
+
+<p>See <img src=cid:pic1@example.com></p>
+--related
+Content-Type: image/png
+Content-Transfer-Encoding: base64
+Content-ID: <pic1@example.com>
+
+iVBORw0KGgo=
+--related--
+--mixed
+Content-Type: application/octet-stream; name=""report.txt""
+Content-Disposition: attachment; filename=""report.txt""
+Content-Transfer-Encoding: base64
+
+cmVwb3J0IGJvZHk=
+--mixed--
+";
+
+        public ReceiveTests()
+        {
+            MailSet.ExecuteSql("delete from tbl_emailsetting");
+            MailSet.ExecuteSql("delete from tbl_emaillist");
+            foreach (string file in Directory.GetFiles(Maildir + "new").Concat(Directory.GetFiles(Maildir + "cur")))
+            {
+                File.Delete(file);
+            }
+        }
+
+        internal static void PutMail(string message)
+        {
+            File.WriteAllText(Maildir + "new/" + Guid.NewGuid().ToString("N"), message.Replace("\r\n", "\n").Replace("\n", "\r\n"));
+        }
+
+        internal static int MailboxCount()
+        {
+            return Directory.GetFiles(Maildir + "new").Length + Directory.GetFiles(Maildir + "cur").Length;
+        }
+
+        private static string Dated(DateTimeOffset date)
+        {
+            return "From: sender@example.com\nSubject: old and new\nDate: " + date.ToString("r") + "\n\nbody\n";
+        }
+
+        [Fact]
+        public void TimerFetchStoresMailAttachmentAndPictureOnce()
+        {
+            EmailProcessTests.AddAccount("alice", "alice", "alice@localhost");
+            PutMail(Report);
+            PutMail(Report);
+            using (EmailProcess form = EmailProcessTests.ShowWindow())
+            {
+                form.todo("0");
+                Assert.Equal(0, form.list[0]);
+            }
+
+            DataTable rows = MailSet.GetDataTable("select * from tbl_emaillist");
+            Assert.Equal(1, rows.Rows.Count);
+            DataRow row = rows.Rows[0];
+            Assert.Equal("Quarterly report", row["Subject"]);
+            Assert.Equal("sender", row["SendMan"]);
+            Assert.Equal("sender@example.com", row["SendAdress"]);
+            Assert.Equal("alice", row["ReciveMan"]);
+            Assert.Equal("alice@localhost", row["ReciveAdress"]);
+            Assert.Equal("carol@localhost,dave@localhost", row["CcMan"]);
+            Assert.Equal("<p>See <img src=cid:pic1@example.com></p>", row["Content"]);
+            Assert.Equal(new DateTimeOffset(2026, 12, 13, 10, 0, 0, TimeSpan.Zero).LocalDateTime.ToString(), row["LogDate"]);
+            Assert.Equal("alice", row["LogName"]);
+            Assert.Equal("report.txt", row["FileName"]);
+            Assert.Equal("pic1@example.com.png", row["FileName1"]);
+
+            string folder = ReadRegistryKey.ReadReg() + "RENROVEL-ChatWeb/upFiles/email/" + row["Id"] + "/";
+            Assert.Equal("report body", File.ReadAllText(folder + "report.txt"));
+            Assert.Equal(Convert.FromBase64String("iVBORw0KGgo="), File.ReadAllBytes(folder + "pic1@example.com.png"));
+            Assert.Equal(0, MailboxCount());
+            Assert.NotEqual("", MailSet.getlastrecivetime("alice@localhost"));
+        }
+
+        [Fact]
+        public void AccountWithoutLogNameOrWithWrongPasswordStoresNothing()
+        {
+            EmailProcessTests.AddAccount("", "nobody", "nobody@localhost");
+            // "wrong", encrypted as EmailProcess.EncryptText does.
+            EmailProcessTests.AddAccount("bob", "bob", "bob@localhost", "2szyNWfGmr0=");
+            PutMail(Report);
+            string log = Path.Combine("log", "ServerLog.txt");
+            long logLength = File.Exists(log) ? new FileInfo(log).Length : 0;
+            using (EmailProcess form = EmailProcessTests.ShowWindow())
+            {
+                form.todo("0");
+                form.todo("1");
+            }
+
+            Assert.Null(MailSet.GetDataTable("select * from tbl_emaillist"));
+            Assert.Equal(1, MailboxCount());
+            Assert.Contains("用户名：bob", File.ReadAllText(log).Substring((int)logLength));
+        }
+
+        [Fact]
+        public void GetMailCountCountsTheMailbox()
+        {
+            PutMail(Report);
+            PutMail(Report);
+            Assert.Equal(2, MailSet.GetMailCount("localhost", "alice", "secret"));
+        }
+
+        [Fact]
+        public void RetentionCleanUpDeletesByRetentionTime()
+        {
+            // deleteemail looks the account up as username@ + the server address less its first four characters.
+            EmailProcessTests.AddAccount("alice", "alice", "alice@lhost", EmailProcessTests.Secret, "1");
+            PutMail(Dated(DateTimeOffset.UtcNow.AddDays(-30)));
+            PutMail(Dated(DateTimeOffset.UtcNow));
+            using (EmailProcess form = EmailProcessTests.ShowWindow())
+            {
+                Assert.Equal("1", MailSet.getretentiontime("alice@lhost"));
+                form.deleteemail("0");
+                Assert.Equal(1, MailboxCount());
+
+                MailSet.ExecuteSql("update tbl_emailsetting set retentiontime='0'");
+                form.deleteemail("0");
+                Assert.Equal(0, MailboxCount());
+            }
+        }
+    }
+}
