@@ -1,4 +1,6 @@
+using System;
 using System.Data;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Email;
@@ -24,6 +26,15 @@ namespace Email.Tests
                 new MySqlParameter("@LogName", logName),
                 new MySqlParameter("@RetentionTime", retentionTime)
             });
+        }
+
+        // What the action writes to log\ServerLog.txt.
+        internal static string Logged(Action action)
+        {
+            string log = Path.Combine("log", "ServerLog.txt");
+            int before = File.Exists(log) ? File.ReadAllText(log).Length : 0;
+            action();
+            return File.ReadAllText(log).Substring(before);
         }
 
         internal static EmailProcess ShowWindow()
@@ -98,6 +109,7 @@ namespace Email.Tests
         public void ReadRegReturnsTheInstalledAppPath()
         {
             Assert.Equal("/var/lib/bradefen/", ReadRegistryKey.ReadReg());
+            Assert.StartsWith("Data Source=/var/lib/bradefen/Sh1Config.dat;", ReadRegistryKey.CDKeyConnection());
         }
     }
 }

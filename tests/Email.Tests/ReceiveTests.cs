@@ -45,6 +45,11 @@ cmVwb3J0IGJvZHk=
 
         public ReceiveTests()
         {
+            Clear();
+        }
+
+        internal static void Clear()
+        {
             MailSet.ExecuteSql("delete from tbl_emailsetting");
             MailSet.ExecuteSql("delete from tbl_emaillist");
             foreach (string file in Directory.GetFiles(Maildir + "new").Concat(Directory.GetFiles(Maildir + "cur")))
@@ -109,17 +114,19 @@ cmVwb3J0IGJvZHk=
             // "wrong", encrypted as EmailProcess.EncryptText does.
             EmailProcessTests.AddAccount("bob", "bob", "bob@localhost", "2szyNWfGmr0=");
             PutMail(Report);
-            string log = Path.Combine("log", "ServerLog.txt");
-            long logLength = File.Exists(log) ? new FileInfo(log).Length : 0;
+            string logged;
             using (EmailProcess form = EmailProcessTests.ShowWindow())
             {
-                form.todo("0");
-                form.todo("1");
+                logged = EmailProcessTests.Logged(() =>
+                {
+                    form.todo("0");
+                    form.todo("1");
+                });
             }
 
             Assert.Null(MailSet.GetDataTable("select * from tbl_emaillist"));
             Assert.Equal(1, MailboxCount());
-            Assert.Contains("用户名：bob", File.ReadAllText(log).Substring((int)logLength));
+            Assert.Contains("用户名：bob", logged);
         }
 
         [Fact]
