@@ -54,29 +54,22 @@ namespace LumiSoft.Net.POP3.Client
     {
         private Pop3Client client;
 
-        private POP3_ClientMessage[] messages;
+        private int count;
 
         internal POP3_ClientMessageCollection(Pop3Client client)
         {
             this.client = client;
-            this.messages = new POP3_ClientMessage[client.Count];
+            this.count = client.Count;
         }
 
         public int Count
         {
-            get { return this.messages.Length; }
+            get { return this.count; }
         }
 
         public POP3_ClientMessage this[int index]
         {
-            get
-            {
-                if (this.messages[index] == null)
-                {
-                    this.messages[index] = new POP3_ClientMessage(this.client, index);
-                }
-                return this.messages[index];
-            }
+            get { return new POP3_ClientMessage(this.client, index); }
         }
     }
 
