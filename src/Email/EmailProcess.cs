@@ -125,14 +125,20 @@ namespace Email
                 catch (System.Exception)
                 {
                 }
-                this.richTextBox1.Text = this.richTextBox1.Text + "user:" + this.dataGridView1.Rows[Convert.ToInt32(aa.ToString())].Cells[3].Value.ToString() + ";receiving\r\n";
-                this.ActiveControl = this.richTextBox1;
-                this.richTextBox1.Focus();
-                this.richTextBox1.Select(this.richTextBox1.Text.Length, 0);
-                this.list[System.Convert.ToInt32(aa.ToString())] = 0;
+                this.Invoke(new MethodInvoker(delegate
+                {
+                    this.richTextBox1.Text = this.richTextBox1.Text + "user:" + this.dataGridView1.Rows[Convert.ToInt32(aa.ToString())].Cells[3].Value.ToString() + ";receiving\r\n";
+                    this.ActiveControl = this.richTextBox1;
+                    this.richTextBox1.Focus();
+                    this.richTextBox1.Select(this.richTextBox1.Text.Length, 0);
+                }));
             }
             catch (System.Exception)
             {
+            }
+            finally
+            {
+                this.list[System.Convert.ToInt32(aa.ToString())] = 0;
             }
         }
 
@@ -303,6 +309,10 @@ namespace Email
             }
             catch (System.Exception)
             {
+            }
+            finally
+            {
+                this.list[System.Convert.ToInt32(aa.ToString())] = 0;
             }
         }
 

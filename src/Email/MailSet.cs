@@ -96,7 +96,7 @@ namespace Email
                                 //获取邮件内容
                                 string messageText = (msg.BodyHtmlText == null ? "" : msg.BodyHtmlText);
                                 //先验证这个收件箱是不是已经存在了
-                                DataTable dtl = GetDataTable("select count(*) num from tbl_emaillist where EmailType=0 and LogDate=@LogDate and logname=@LogName ", new MySqlParameter[] { new MySqlParameter("@LogDate", sendTime), new MySqlParameter("@LogName", logname) });
+                                DataTable dtl = GetDataTable("select count(*) num from tbl_emaillist where EmailType=0 and LogDate=@LogDate and logname=@LogName and Subject=@Subject and SendAdress=@SendAdress and Content=@Content ", new MySqlParameter[] { new MySqlParameter("@LogDate", sendTime), new MySqlParameter("@LogName", logname), SqlParam("@Subject", subject), SqlParam("@SendAdress", senderAddress), SqlParam("@Content", messageText) });
 
 
                                 if (dtl != null && dtl.Rows.Count > 0 && (Convert.ToInt32(dtl.Rows[0]["num"].ToString()) > 0))
@@ -116,7 +116,6 @@ namespace Email
                                 }
                                 //获取邮件附件
                                 MIME_Entity[] att = msg.Attachments;
-                                messageText = messageText.Replace('"', '“').Replace('\'', '"');
                                 //将邮件保存到数据库并赋一个id
                                 string addsql = @"insert into tbl_emaillist(EnterID,
                                                           Subject,
@@ -366,6 +365,7 @@ namespace Email
             catch (Exception ex)
             {
                 writeLogo("获取邮件总数发生异常:", ex.Message);
+                mailcount = -1;
             }
             return mailcount;
         }
@@ -423,14 +423,11 @@ namespace Email
                             {
                                 Mail_Message msg = Mail_Message.ParseFromByte(message.MessageToByte());
                                 string sendTime = (msg.Date == DateTime.MinValue ? "date not specified" : msg.Date.ToString());
-                                //先获取邮件收到的时间
-                                DateTime sendTime1 = Convert.ToDateTime(sendTime);
                                 //获取邮箱地址
                                 string emailaddress = username+"@"+serveradress.Substring(4);
 
                                 //获取邮件保存时间
                                 string retentiontime = getretentiontime(emailaddress);
-                                DateTime AfterDate = sendTime1.AddDays(14);
 
                                 if(retentiontime=="0")
                                 {
@@ -438,6 +435,9 @@ namespace Email
                                 }
                                 else if(retentiontime=="1")
                                 {
+                                    //先获取邮件收到的时间
+                                    DateTime sendTime1 = Convert.ToDateTime(sendTime);
+                                    DateTime AfterDate = sendTime1.AddDays(14);
                                     //如果点前时间大于2周
                                     if (AfterDate < DateTime.Now)
                                     {
@@ -477,10 +477,10 @@ namespace Email
         public static int SendMail(string from,string to,string toname, string username, string password, string subject, string content, Dictionary<string,string> dct, Dictionary<string, string> pct, string mailadress, string enterid ,string[] cc,string logname,string foldername)
         {
             int backid = 0;
+            MailMessage mail = new MailMessage();
 
             try
             {
-                MailMessage mail = new MailMessage();
                 mail = new MailMessage(from, to);
                 mail.Subject = subject;
                 mail.Body = content;
@@ -509,9 +509,9 @@ namespace Email
                         Attch += kvp.Key + ",";
                         Attachment att = new Attachment(fa, "application/octet-stream");
                         ContentDisposition disposition = att.ContentDisposition;
-                        disposition.CreationDate = System.IO.File.GetCreationTime(kvp.Value);
-                        disposition.ModificationDate = System.IO.File.GetLastWriteTime(kvp.Value);
-                        disposition.ReadDate = System.IO.File.GetLastAccessTime(kvp.Value);
+                        disposition.CreationDate = System.IO.File.GetCreationTime(fa);
+                        disposition.ModificationDate = System.IO.File.GetLastWriteTime(fa);
+                        disposition.ReadDate = System.IO.File.GetLastAccessTime(fa);
                         mail.Attachments.Add(att);
                     }
                 }
@@ -525,9 +525,9 @@ namespace Email
                         files += kvp.Key + ",";
                         Attachment att = new Attachment(fa, "application/octet-stream");
                         ContentDisposition disposition = att.ContentDisposition;
-                        disposition.CreationDate = System.IO.File.GetCreationTime(kvp.Value);
-                        disposition.ModificationDate = System.IO.File.GetLastWriteTime(kvp.Value);
-                        disposition.ReadDate = System.IO.File.GetLastAccessTime(kvp.Value);
+                        disposition.CreationDate = System.IO.File.GetCreationTime(fa);
+                        disposition.ModificationDate = System.IO.File.GetLastWriteTime(fa);
+                        disposition.ReadDate = System.IO.File.GetLastAccessTime(fa);
                         mail.Attachments.Add(att);
                     }
                 }
@@ -551,7 +551,11 @@ namespace Email
             catch(Exception ex)
             {
                 writeLogo("发送邮件发生异常:", ex.ToString());
-                return backid;
+                return -1;
+            }
+            finally
+            {
+                mail.Dispose();
             }
         }
 
@@ -565,6 +569,7 @@ namespace Email
 
                 // Convert Image to byte[]
                 bmp.Save(ms, System.Drawing.Imaging.ImageFormat.Jpeg);
+                bmp.Dispose();
                 byte[] imageBytes = new byte[ms.Length];
                 ms.Position = 0;
                 ms.Read(imageBytes, 0, (int)ms.Length);

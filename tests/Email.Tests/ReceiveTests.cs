@@ -2,6 +2,8 @@ using System;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
 using Email;
 using Xunit;
 
@@ -26,7 +28,7 @@ Content-Type: multipart/related; boundary=""related""
 --related
 Content-Type: text/html; charset=utf-8
 
-<p>See <img src=cid:pic1@example.com></p>
+<p>See <img src=""cid:pic1@example.com""> and Bob's notes</p>
 --related
 Content-Type: image/png
 Content-Transfer-Encoding: base64
@@ -79,22 +81,23 @@ cmVwb3J0IGJvZHk=
             EmailProcessTests.AddAccount("alice", "alice", "alice@localhost");
             PutMail(Report);
             PutMail(Report);
+            // Another mail of the same second.
+            PutMail(Report.Replace("Quarterly report", "Annual report"));
             using (EmailProcess form = EmailProcessTests.ShowWindow())
             {
                 form.todo("0");
                 Assert.Equal(0, form.list[0]);
             }
 
-            DataTable rows = MailSet.GetDataTable("select * from tbl_emaillist");
-            Assert.Equal(1, rows.Rows.Count);
-            DataRow row = rows.Rows[0];
+            Assert.Equal(2, MailSet.GetDataTable("select * from tbl_emaillist").Rows.Count);
+            DataRow row = MailSet.GetDataTable("select * from tbl_emaillist where Subject='Quarterly report'").Rows[0];
             Assert.Equal("Quarterly report", row["Subject"]);
             Assert.Equal("sender", row["SendMan"]);
             Assert.Equal("sender@example.com", row["SendAdress"]);
             Assert.Equal("alice", row["ReciveMan"]);
             Assert.Equal("alice@localhost", row["ReciveAdress"]);
             Assert.Equal("carol@localhost,dave@localhost", row["CcMan"]);
-            Assert.Equal("<p>See <img src=cid:pic1@example.com></p>", row["Content"]);
+            Assert.Equal("<p>See <img src=\"cid:pic1@example.com\"> and Bob's notes</p>", row["Content"]);
             Assert.Equal(new DateTimeOffset(2026, 12, 13, 10, 0, 0, TimeSpan.Zero).LocalDateTime.ToString(), row["LogDate"]);
             Assert.Equal("alice", row["LogName"]);
             Assert.Equal("report.txt", row["FileName"]);
@@ -105,6 +108,37 @@ cmVwb3J0IGJvZHk=
             Assert.Equal(Convert.FromBase64String("iVBORw0KGgo="), File.ReadAllBytes(folder + "pic1@example.com.png"));
             Assert.Equal(0, MailboxCount());
             Assert.NotEqual("", MailSet.getlastrecivetime("alice@localhost"));
+        }
+
+        [Fact]
+        public void TimerTickReceivesEachAccountOnTheThreadPool()
+        {
+            EmailProcessTests.AddAccount("alice", "alice", "alice@localhost");
+            EmailProcessTests.AddAccount("bob", "bob", "bob@localhost");
+            // As under a debugger on Windows: a control touched off its own thread throws.
+            Control.CheckForIllegalCrossThreadCalls = true;
+            try
+            {
+                using (EmailProcess form = EmailProcessTests.ShowWindow())
+                {
+                    RichTextBox box = form.Controls.OfType<RichTextBox>().Single();
+                    form.timer1.Tick += (sender, e) => form.timer1.Stop();
+                    form.timer1.Interval = 10;
+                    DateTime end = DateTime.Now.AddSeconds(20);
+                    while (!(form.querystate() && box.Text.Contains("user:bob@localhost;receiving")) && DateTime.Now < end)
+                    {
+                        Application.DoEvents();
+                        Thread.Sleep(10);
+                    }
+                    Assert.Equal(new int[] { 0, 0 }, form.list);
+                    Assert.Contains("user:alice@localhost;receiving", box.Text);
+                    Assert.Contains("user:bob@localhost;receiving", box.Text);
+                }
+            }
+            finally
+            {
+                Control.CheckForIllegalCrossThreadCalls = false;
+            }
         }
 
         [Fact]
@@ -135,6 +169,7 @@ cmVwb3J0IGJvZHk=
             PutMail(Report);
             PutMail(Report);
             Assert.Equal(2, MailSet.GetMailCount("localhost", "alice", "secret"));
+            Assert.Equal(-1, MailSet.GetMailCount("localhost", "alice", "wrong"));
         }
 
         [Fact]
@@ -149,6 +184,7 @@ cmVwb3J0IGJvZHk=
                 Assert.Equal("1", MailSet.getretentiontime("alice@lhost"));
                 form.deleteemail("0");
                 Assert.Equal(1, MailboxCount());
+                Assert.True(form.querystate());
 
                 MailSet.ExecuteSql("update tbl_emailsetting set retentiontime='0'");
                 form.deleteemail("0");

@@ -11,7 +11,7 @@ namespace Email.Tests
     {
         private static string folder = Path.Combine(Path.GetTempPath(), "email-send");
 
-        // Written once: SendMail leaves its attachments' files open.
+        // Written once: under Mono, disposing a MailMessage leaves its attachments' files open.
         static SendTests()
         {
             Directory.CreateDirectory(folder);
@@ -24,9 +24,9 @@ namespace Email.Tests
             ReceiveTests.Clear();
         }
 
-        private void Send(string attachment)
+        private int Send(string attachment)
         {
-            MailSet.SendMail("sender@localhost", "alice@localhost", "Alice", "sender", "secret", "Hello", "<p>Hi <b>Alice</b></p>",
+            return MailSet.SendMail("sender@localhost", "alice@localhost", "Alice", "sender", "secret", "Hello", "<p>Hi <b>Alice</b></p>",
                 new Dictionary<string, string> { { attachment, folder } }, new Dictionary<string, string> { { "pic.png", folder } },
                 "localhost", "1", new string[] { "carol@localhost", "", "dave@localhost" }, "sender", "");
         }
@@ -34,7 +34,7 @@ namespace Email.Tests
         [Fact]
         public void SendMailDeliversHtmlWithCcAndAttachments()
         {
-            this.Send("report.txt");
+            Assert.Equal(0, this.Send("report.txt"));
 
             string[] delivered = Directory.GetFiles(ReceiveTests.Maildir + "new");
             Assert.Single(delivered);
@@ -48,7 +48,9 @@ namespace Email.Tests
         [Fact]
         public void SendMailWithAMissingAttachmentSendsNothingAndLogs()
         {
-            string logged = EmailProcessTests.Logged(() => this.Send("missing.txt"));
+            int sent = 0;
+            string logged = EmailProcessTests.Logged(() => sent = this.Send("missing.txt"));
+            Assert.Equal(-1, sent);
 
             Assert.Equal(0, ReceiveTests.MailboxCount());
             Assert.Contains("发送邮件发生异常", logged);
