@@ -1,5 +1,4 @@
 using System.Configuration;
-using System.Data;
 using System.Text;
 
 public sealed class MyCode
@@ -20,19 +19,13 @@ public sealed class MyCode
             {
                 src = "";
             }
-            Encoding encoding = Encoding.GetEncoding("iso8859-1");
-            Encoding encoding2 = Encoding.GetEncoding("gb2312");
-            byte[] bytes = encoding.GetBytes(src);
-            return encoding2.GetString(bytes);
+            return Encoding.GetEncoding("gb2312").GetString(Encoding.GetEncoding("iso8859-1").GetBytes(src));
         }
         if (src == null)
         {
             src = "";
         }
-        Encoding encoding3 = Encoding.GetEncoding("iso8859-1");
-        Encoding encoding4 = Encoding.GetEncoding("gb2312");
-        byte[] _bytes = encoding3.GetBytes(src);
-        return encoding4.GetString(_bytes);
+        return Encoding.GetEncoding("gb2312").GetString(Encoding.GetEncoding("iso8859-1").GetBytes(src));
     }
 
     public static string gb2312_iso8859(string src)
@@ -47,16 +40,12 @@ public sealed class MyCode
             {
                 src = "";
             }
-            Encoding encoding = Encoding.GetEncoding("iso8859-1");
-            byte[] _bytes = Encoding.GetEncoding("gb2312").GetBytes(src);
-            return encoding.GetString(_bytes);
+            return Encoding.GetEncoding("iso8859-1").GetString(Encoding.GetEncoding("gb2312").GetBytes(src));
         }
         if (src == null)
         {
             src = "";
         }
-        Encoding encoding2 = Encoding.GetEncoding("iso8859-1");
-        byte[] bytes = Encoding.GetEncoding("gb2312").GetBytes(src);
-        return encoding2.GetString(bytes);
+        return Encoding.GetEncoding("iso8859-1").GetString(Encoding.GetEncoding("gb2312").GetBytes(src));
     }
 }
