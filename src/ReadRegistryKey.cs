@@ -15,17 +15,17 @@ public class ReadRegistryKey
     }
     public static string ReadReg()
     {
-        RegistryKey LocalMachine = null;
+        RegistryKey softwareKey = null;
         if (Detect32or64() == "32")
         {
-            LocalMachine = Registry.LocalMachine.OpenSubKey("SOFTWARE", false);
+            softwareKey = Registry.LocalMachine.OpenSubKey("SOFTWARE", false);
         }
         else if (Detect32or64() == "64")
         {
-            LocalMachine = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Wow6432Node", false);
+            softwareKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Wow6432Node", false);
         }
-        RegistryKey rsg = LocalMachine.OpenSubKey("BradeFen", false);
-        return (string)rsg.GetValue("AppPath");
+        RegistryKey appKey = softwareKey.OpenSubKey("BradeFen", false);
+        return (string)appKey.GetValue("AppPath");
     }
     private static string Detect32or64()
     {
@@ -38,7 +38,7 @@ public class ReadRegistryKey
             ManagementObjectSearcher mSearcher = new ManagementObjectSearcher(mMs, mQuery);
             foreach (ManagementObject mObject in mSearcher.Get())
             {
-                addressWidth = (mObject)["AddressWidth"].ToString();
+                addressWidth = mObject["AddressWidth"].ToString();
             }
             return addressWidth;
         }
