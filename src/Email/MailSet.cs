@@ -61,7 +61,7 @@ namespace Email
                             c.Connect(serveradress, 110, false);
                             c.Authenticate(username, password, false); //用户名、密码验证
                         }
-                        catch (Exception ex)
+                        catch (Exception)
                         {
                             c.Disconnect();
                             throw;
@@ -322,7 +322,7 @@ namespace Email
                     }
                     //更改账户最后收取邮件的时间
                     string sql = "update tbl_emailsetting set lastrecivetime=@LastReciveTime where emailadress=@EmailAdress";
-                    object obj1 = MyEnum.DBDB.ExecuteScalar(CommandType.Text, sql, new MySqlParameter[] { new MySqlParameter("@LastReciveTime", System.DateTime.Now.ToString()), new MySqlParameter("@EmailAdress", reciveman ?? "") });
+                    MyEnum.DBDB.ExecuteScalar(CommandType.Text, sql, new MySqlParameter[] { new MySqlParameter("@LastReciveTime", System.DateTime.Now.ToString()), new MySqlParameter("@EmailAdress", reciveman ?? "") });
                 }
             }
             catch (Exception ex)
