@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
-using System.Data.Common;
 using System.Drawing;
 using System.IO;
 using System.Security.Cryptography;
@@ -19,7 +18,7 @@ namespace Email
 
         public int indexs;
 
-        public System.Data.DataSet ds;
+        public DataSet ds;
 
         public List<int> list = new List<int>();
 
@@ -55,9 +54,7 @@ namespace Email
             try
             {
                 this.timer1.Interval = this.timesecond * 1000;
-                string cmdText = "select * from tbl_emailsetting order by LogName asc ";
-                DbParameter[] commandParameters = new MySqlParameter[0];
-                System.Data.DataSet dataSet = MyEnum.DBDB.ExecuteQuery(CommandType.Text, cmdText, commandParameters);
+                DataSet dataSet = MyEnum.DBDB.ExecuteQuery(CommandType.Text, "select * from tbl_emailsetting order by LogName asc ", new MySqlParameter[0]);
                 if (dataSet != null && dataSet.Tables.Count > 0)
                 {
                     for (int i = 0; i < dataSet.Tables[0].Rows.Count; i++)
@@ -74,7 +71,7 @@ namespace Email
                 this.richTextBox1.Select(this.richTextBox1.Text.Length, 0);
                 this.regpath = ReadRegistryKey.ReadReg() + "RENROVEL-ChatWeb";
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 EmailProcess.writeLogo("加载数据发生异常：", ex.Message);
             }
@@ -87,7 +84,7 @@ namespace Email
             {
                 Directory.CreateDirectory(dir);
             }
-            StreamWriter streamWriter = System.IO.File.AppendText(dir + "\\ServerLog.txt");
+            StreamWriter streamWriter = File.AppendText(dir + "\\ServerLog.txt");
             streamWriter.Write(title);
             streamWriter.WriteLine(DateTime.Now.ToString() + " " + info);
             streamWriter.Close();
@@ -100,45 +97,44 @@ namespace Email
                 this.richTextBox1.Text = "";
                 for (int i = 0; i < this.dataGridView1.Rows.Count; i++)
                 {
-                    object state = i.ToString();
-                    ThreadPool.QueueUserWorkItem(new WaitCallback(this.todo), state);
+                    ThreadPool.QueueUserWorkItem(new WaitCallback(this.receiveemail), i.ToString());
                 }
             }
         }
 
-        public void todo(object aa)
+        public void receiveemail(object rowIndex)
         {
             try
             {
-                this.list[System.Convert.ToInt32(aa.ToString())] = 1;
-                string str_Recive = this.dataGridView1.Rows[System.Convert.ToInt32(aa.ToString())].Cells[8].Value.ToString();
-                string type_Recive = "pop3";
-                string from_Recive = MyCode.iso8859_gb2312(this.dataGridView1.Rows[System.Convert.ToInt32(aa.ToString())].Cells[4].Value.ToString());
-                string pass_Recive = this.DecryptText(this.dataGridView1.Rows[System.Convert.ToInt32(aa.ToString())].Cells[5].Value.ToString());
-                string email_Recive = this.dataGridView1.Rows[System.Convert.ToInt32(aa.ToString())].Cells[12].Value.ToString();
-                string U_ID_Recive = this.dataGridView1.Rows[System.Convert.ToInt32(aa.ToString())].Cells[1].Value.ToString();
-                string mbox = this.dataGridView1.Rows[System.Convert.ToInt32(aa.ToString())].Cells[3].Value.ToString();
+                this.list[Convert.ToInt32(rowIndex.ToString())] = 1;
+                string serveradress = this.dataGridView1.Rows[Convert.ToInt32(rowIndex.ToString())].Cells[8].Value.ToString();
+                string servertype = "pop3";
+                string username = MyCode.iso8859_gb2312(this.dataGridView1.Rows[Convert.ToInt32(rowIndex.ToString())].Cells[4].Value.ToString());
+                string password = this.DecryptText(this.dataGridView1.Rows[Convert.ToInt32(rowIndex.ToString())].Cells[5].Value.ToString());
+                string logname = this.dataGridView1.Rows[Convert.ToInt32(rowIndex.ToString())].Cells[12].Value.ToString();
+                string enterid = this.dataGridView1.Rows[Convert.ToInt32(rowIndex.ToString())].Cells[1].Value.ToString();
+                string mbox = this.dataGridView1.Rows[Convert.ToInt32(rowIndex.ToString())].Cells[3].Value.ToString();
                 try
                 {
-                    MailSet.ReciveEmail(str_Recive, type_Recive, from_Recive, pass_Recive, email_Recive, U_ID_Recive, mbox, 0);
+                    MailSet.ReciveEmail(serveradress, servertype, username, password, logname, enterid, mbox, 0);
                 }
-                catch (System.Exception)
+                catch (Exception)
                 {
                 }
                 this.Invoke(new MethodInvoker(delegate
                 {
-                    this.richTextBox1.Text = this.richTextBox1.Text + "user:" + this.dataGridView1.Rows[Convert.ToInt32(aa.ToString())].Cells[3].Value.ToString() + ";receiving\r\n";
+                    this.richTextBox1.Text = this.richTextBox1.Text + "user:" + this.dataGridView1.Rows[Convert.ToInt32(rowIndex.ToString())].Cells[3].Value.ToString() + ";receiving\r\n";
                     this.ActiveControl = this.richTextBox1;
                     this.richTextBox1.Focus();
                     this.richTextBox1.Select(this.richTextBox1.Text.Length, 0);
                 }));
             }
-            catch (System.Exception)
+            catch (Exception)
             {
             }
             finally
             {
-                this.list[System.Convert.ToInt32(aa.ToString())] = 0;
+                this.list[Convert.ToInt32(rowIndex.ToString())] = 0;
             }
         }
 
@@ -154,8 +150,8 @@ namespace Email
 
         private string Encrypt(string strText, string strEncrKey)
         {
-            byte[] bytes = new byte[0];
-            byte[] array = new byte[]
+            byte[] key = new byte[0];
+            byte[] iv = new byte[]
 			{
 				18,
 				52,
@@ -169,16 +165,16 @@ namespace Email
             string result;
             try
             {
-                bytes = Encoding.UTF8.GetBytes(strEncrKey.Substring(0, 8));
-                DESCryptoServiceProvider dESCryptoServiceProvider = new DESCryptoServiceProvider();
-                byte[] bytes2 = Encoding.UTF8.GetBytes(strText);
+                key = Encoding.UTF8.GetBytes(strEncrKey.Substring(0, 8));
+                DESCryptoServiceProvider des = new DESCryptoServiceProvider();
+                byte[] inputBytes = Encoding.UTF8.GetBytes(strText);
                 MemoryStream memoryStream = new MemoryStream();
-                CryptoStream cryptoStream = new CryptoStream(memoryStream, dESCryptoServiceProvider.CreateEncryptor(bytes, array), CryptoStreamMode.Write);
-                cryptoStream.Write(bytes2, 0, bytes2.Length);
+                CryptoStream cryptoStream = new CryptoStream(memoryStream, des.CreateEncryptor(key, iv), CryptoStreamMode.Write);
+                cryptoStream.Write(inputBytes, 0, inputBytes.Length);
                 cryptoStream.FlushFinalBlock();
-                result = System.Convert.ToBase64String(memoryStream.ToArray());
+                result = Convert.ToBase64String(memoryStream.ToArray());
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 result = ex.Message;
             }
@@ -187,8 +183,8 @@ namespace Email
 
         private string Decrypt(string strText, string sDecrKey)
         {
-            byte[] bytes = new byte[0];
-            byte[] array = new byte[]
+            byte[] key = new byte[0];
+            byte[] iv = new byte[]
 			{
 				18,
 				52,
@@ -199,20 +195,20 @@ namespace Email
 				205,
 				239
 			};
-            byte[] array2 = new byte[strText.Length];
+            byte[] inputBytes = new byte[strText.Length];
             string result;
             try
             {
-                bytes = Encoding.UTF8.GetBytes(sDecrKey.Substring(0, 8));
-                DESCryptoServiceProvider dESCryptoServiceProvider = new DESCryptoServiceProvider();
-                array2 = System.Convert.FromBase64String(strText);
+                key = Encoding.UTF8.GetBytes(sDecrKey.Substring(0, 8));
+                DESCryptoServiceProvider des = new DESCryptoServiceProvider();
+                inputBytes = Convert.FromBase64String(strText);
                 MemoryStream memoryStream = new MemoryStream();
-                CryptoStream cryptoStream = new CryptoStream(memoryStream, dESCryptoServiceProvider.CreateDecryptor(bytes, array), CryptoStreamMode.Write);
-                cryptoStream.Write(array2, 0, array2.Length);
+                CryptoStream cryptoStream = new CryptoStream(memoryStream, des.CreateDecryptor(key, iv), CryptoStreamMode.Write);
+                cryptoStream.Write(inputBytes, 0, inputBytes.Length);
                 cryptoStream.FlushFinalBlock();
                 result = Encoding.UTF8.GetString(memoryStream.ToArray());
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 result = ex.Message;
             }
@@ -248,8 +244,7 @@ namespace Email
             }
             else
             {
-                MessageBoxButtons buttons = MessageBoxButtons.OKCancel;
-                if (MessageBox.Show("Are you sure exist？", "Tip", buttons, MessageBoxIcon.Question) != DialogResult.OK)
+                if (MessageBox.Show("Are you sure exist？", "Tip", MessageBoxButtons.OKCancel, MessageBoxIcon.Question) != DialogResult.OK)
                 {
                     this.state = 0;
                     e.Cancel = true;
@@ -270,7 +265,6 @@ namespace Email
             if (base.WindowState == FormWindowState.Minimized)
             {
                 this.notifyIcon1.Visible = true;
-                this.notifyIcon1.Visible = true;
                 this.notifyIcon1.ShowBalloonTip(3, "Tip", "Application run in tray！\nif need open，double click icon", ToolTipIcon.Info);
                 base.Hide();
             }
@@ -290,29 +284,28 @@ namespace Email
             }.ShowDialog();
         }
 
-        public void deleteemail(object aa)
+        public void deleteemail(object rowIndex)
         {
             try
             {
-                this.list[System.Convert.ToInt32(aa.ToString())] = 1;
-                string str_Recive = this.dataGridView1.Rows[System.Convert.ToInt32(aa.ToString())].Cells[8].Value.ToString();
-                string from_Recive = MyCode.iso8859_gb2312(this.dataGridView1.Rows[System.Convert.ToInt32(aa.ToString())].Cells[4].Value.ToString());
-                string pass_Recive = this.DecryptText(this.dataGridView1.Rows[System.Convert.ToInt32(aa.ToString())].Cells[5].Value.ToString());
-                string mbox = this.dataGridView1.Rows[System.Convert.ToInt32(aa.ToString())].Cells[3].Value.ToString();
+                this.list[Convert.ToInt32(rowIndex.ToString())] = 1;
+                string serveradress = this.dataGridView1.Rows[Convert.ToInt32(rowIndex.ToString())].Cells[8].Value.ToString();
+                string username = MyCode.iso8859_gb2312(this.dataGridView1.Rows[Convert.ToInt32(rowIndex.ToString())].Cells[4].Value.ToString());
+                string password = this.DecryptText(this.dataGridView1.Rows[Convert.ToInt32(rowIndex.ToString())].Cells[5].Value.ToString());
                 try
                 {
-                    MailSet.deleteemail(str_Recive, from_Recive, pass_Recive);
+                    MailSet.deleteemail(serveradress, username, password);
                 }
-                catch (System.Exception)
+                catch (Exception)
                 {
                 }
             }
-            catch (System.Exception)
+            catch (Exception)
             {
             }
             finally
             {
-                this.list[System.Convert.ToInt32(aa.ToString())] = 0;
+                this.list[Convert.ToInt32(rowIndex.ToString())] = 0;
             }
         }
 

@@ -85,7 +85,7 @@ cmVwb3J0IGJvZHk=
             PutMail(Report.Replace("Quarterly report", "Annual report"));
             using (EmailProcess form = EmailProcessTests.ShowWindow())
             {
-                form.todo("0");
+                form.receiveemail("0");
                 Assert.Equal(0, form.list[0]);
             }
 
@@ -153,8 +153,8 @@ cmVwb3J0IGJvZHk=
             {
                 logged = EmailProcessTests.Logged(() =>
                 {
-                    form.todo("0");
-                    form.todo("1");
+                    form.receiveemail("0");
+                    form.receiveemail("1");
                 });
             }
 
