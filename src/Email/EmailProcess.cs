@@ -123,7 +123,7 @@ namespace Email
                 }
                 this.Invoke(new MethodInvoker(delegate
                 {
-                    this.richTextBox1.Text = this.richTextBox1.Text + "user:" + this.dataGridView1.Rows[Convert.ToInt32(rowIndex.ToString())].Cells[3].Value.ToString() + ";receiving\r\n";
+                    this.richTextBox1.Text = this.richTextBox1.Text + "user:" + mbox + ";receiving\r\n";
                     this.ActiveControl = this.richTextBox1;
                     this.richTextBox1.Focus();
                     this.richTextBox1.Select(this.richTextBox1.Text.Length, 0);
